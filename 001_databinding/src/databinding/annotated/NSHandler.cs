@@ -1,0 +1,136 @@
+using Telsalin.Data;
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+
+namespace Telsalin.Data
+{
+  public class TelsalinRowPropertyDescriptor
+{
+    public string[] _prop_names;
+    public Type[] _prop_types;
+  }
+  public class DataBoundPropertyNotifyHandler : DataBoundHandler,
+INotifyPropertyChanged
+{
+    public virtual event PropertyChangedEventHandler PropertyChanged {
+      add {
+        onPropertyChanged = (PropertyChangedEventHandler)Delegate.Combine(onPropertyChanged, value);
+      }
+      remove {
+        onPropertyChanged = (PropertyChangedEventHandler)Delegate.Remove(onPropertyChanged, value);
+      }
+    }
+
+  private PropertyChangedEventHandler onPropertyChanged;
+
+    internal void OnPropertyChanged(string name) {
+      if (onPropertyChanged != null) {
+        onPropertyChanged(
+        this, new PropertyChangedEventArgs(name));
+      }
+    }
+
+    internal override object Tag()
+{
+      return _name;
+    }
+
+    // property changed signalling
+
+    public override void OnChanged(int index, string name) {
+      if (onPropertyChanged != null) {
+        onPropertyChanged(
+        this, new PropertyChangedEventArgs(name));
+      }
+    }
+
+    public Object GetItem(int col, string name, Type type) {
+      return HandlerGetItem(name, -1);
+    }
+
+    public void SetItem(int col, string name, object value) {
+      HandlerReplace(name, value);
+    }
+
+    public virtual TelsalinRowPropertyDescriptor MyProperties() {
+      return null;
+    }
+  }
+  public class DataBoundNamespace : DataBoundPropertyNotifyHandler,
+ITelsalinCollection {
+    private bool[] _prop_dirty;
+
+    // raw values
+
+    private object[] _prop_value;
+
+    internal override object Tag()
+{
+      return new DataBoundNamespaceReference(_id, _token);
+    }
+
+    /// <easdll>
+    /// Returns an object reference structure for the namespace
+    /// </easdll>
+    public DataBoundNamespaceReference @ref {
+      get {
+        return new DataBoundNamespaceReference(_id, _token);
+      }
+    }
+
+    public virtual DataBoundHandler GetHandler()
+{
+      return this;
+    }
+
+    public virtual ITelsalinCollection GetParentCollection()
+{
+      // external namespace-objects does not have a parent !
+      return null;
+    }
+
+    public virtual void SetParentCollection(ITelsalinCollection value)
+{
+      throw new NotSupportedException();
+    }
+
+    public virtual void InnerCollectionChanged(
+    InnerCollectionChangedArgs args)
+{
+    }
+
+    public virtual unsafe int GetPickVector(int *pick)
+{
+      return (0);
+    }
+
+    public override void OnChanged(int index, string name) {
+      int i = Array.IndexOf(MyProperties()._prop_names, name);
+      if (i != -1) {
+        _prop_dirty[i] = true;
+        OnPropertyChanged(name);
+      }
+    }
+
+    protected void FixShallowCopy(DataBoundNamespace src) {
+      base.FixShallowCopy(src);
+    }
+
+    protected Object GetItem(int col, string name, Type type) {
+      if (_prop_dirty[col]) {
+        object value;
+        value = HandlerGetItem(name, -1);
+        _prop_value[col] = value;
+        _prop_dirty[col] = false;
+      }
+      return _prop_value[col];
+    }
+
+    protected void SetItem(int col, string name, object value) {
+      HandlerReplace(name, value);
+      _prop_value[col] = value;
+      _prop_dirty[col] = false;
+    }
+  }
+}

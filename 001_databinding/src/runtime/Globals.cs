@@ -1,0 +1,18 @@
+using System.Collections.Generic;
+using System.Reflection;
+using Module1 = Telsalin.Module1;
+
+public class Globals {
+    static Dictionary<Assembly, AssemblyMetaDataCache> createdCaches;
+    public static AssemblyMetaDataCache CCCheck(Assembly ass) {
+        AssemblyMetaDataCache ac = null;
+
+        if (null == createdCaches) createdCaches = new Dictionary<Assembly, AssemblyMetaDataCache>();
+
+        if (!createdCaches.TryGetValue(ass, out ac)) {
+            ac = new AssemblyMetaDataCache(ass);
+            createdCaches.Add(ass, ac);
+        }
+        return ac;
+    }
+}

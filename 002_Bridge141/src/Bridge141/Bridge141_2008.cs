@@ -1,0 +1,7 @@
+using System;
+
+class TelsalinNoConversionException : Exception
+{
+  public TelsalinNoConversionException(string msg) : base(msg)
+    {}
+}
