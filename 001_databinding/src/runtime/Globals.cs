@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Reflection;
-using Module1 = Telsalin.Module1;
 
 public class Globals {
     static Dictionary<Assembly, AssemblyMetaDataCache> createdCaches;

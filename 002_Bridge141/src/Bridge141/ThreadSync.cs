@@ -11,7 +11,7 @@ public class ThreadSync
 
   unsafe public void StartSync()
   {
-    this._map->AppThunks=AppDomainThunks.Thunks;   // Pass the thunks to the APL interpretter
+    this._map->AppThunks=AppDomainThunksImplementation.Thunks;   // Pass the thunks to the APL interpretter
 
     uint tid=(uint) Module1.GetCurrentThreadId();
 

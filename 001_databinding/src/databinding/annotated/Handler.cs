@@ -55,7 +55,7 @@ public partial class DataBoundHandler : IHandlerNotify {
     _token = token;
     _name = null;
     if (parent != null) {
-      _parent = ((DataBoundHandler)((Telsalin.Data.Module1.GetSavedObject(parent))));
+      _parent = ((DataBoundHandler)((Module1.GetSavedObject(parent))));
     }
     this._sdyalog = _sdyalog;
   }
@@ -79,7 +79,7 @@ public partial class DataBoundHandler : IHandlerNotify {
     _token = token;
     _name = name;
     if (parent != null) {
-      _parent = ((DataBoundHandler)((Telsalin.Data.Module1.GetSavedObject(parent))));
+      _parent = ((DataBoundHandler)((Module1.GetSavedObject(parent))));
     }
     _sdyalog = sdyalog;
   }

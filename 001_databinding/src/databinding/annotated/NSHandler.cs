@@ -105,6 +105,11 @@ ITelsalinCollection {
       return (0);
     }
 
+    public virtual unsafe void Init(sTelsalinInterfaces* sdyalog, DATA_HANDLER_INFO* info)
+{
+      throw new NotImplementedException("issue 10: Data binding: .NET controls bound to APL arrays");
+    }
+
     public override void OnChanged(int index, string name) {
       int i = Array.IndexOf(MyProperties()._prop_names, name);
       if (i != -1) {

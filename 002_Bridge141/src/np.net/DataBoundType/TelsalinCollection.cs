@@ -184,7 +184,7 @@ public partial class TelsalinCollection<T>: DataBoundHandler, IHandlerNotify, IT
 	public virtual unsafe void Init(sTelsalinInterfaces* sdyalog,DATA_HANDLER_INFO* info)
 	{
 		_name=new string((char*)((byte*)(info)+76));
-		HandlerInit(sdyalog,*(int*)((byte*)info+20),*(int*)((byte*)info+4),*(int*)((byte*)info+8),*(int*)((byte*)info+28),*(int*)((byte*)info+32),_name);
+		HandlerInit(sdyalog,(tagGCHANDLE*)*(int*)((byte*)info+20),*(int*)((byte*)info+4),*(int*)((byte*)info+8),*(int*)((byte*)info+28),*(int*)((byte*)info+32),_name);
 		var parent=_parent;
 		if (null!=parent)
 		{

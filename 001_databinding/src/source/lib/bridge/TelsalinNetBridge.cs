@@ -10,13 +10,6 @@ using System.Windows.Forms;
 using Telsalin.Data.Databinding;
 using Telsalin;
 
-#if CLASSIC
-using tagGCHANDLE = System.Int64;
-using tagValue = System.Int64;
-#else
-using tagGCHANDLE = Pocket.Void;
-using tagValue = Pocket.Void;
-#endif
 
 public partial class AppDomainThunksImplementation {
     //
@@ -471,13 +464,113 @@ public partial class AppDomainThunksImplementation {
         public delegate int CallDisposeDelegate(void* pThis, sTelsalinInterfaces* sdyalog, tagGCHANDLE **handles, ulong n);
     };
 
-    static tagDelegates Fns;
+    static global::tagDelegates Fns;
 
     static AppDomainThunksImplementation() {
         InternalSetThunks();
 
         AppDomain cd = AppDomain.CurrentDomain;
         cd.DomainUnload += unload_domain;
+    }
+
+    //
+    //  InternalSetThunks - fills the table of entry points (tagDelegates of
+    //  bridge.cs) with the thunk of each name, keeps the delegates alive in Fns
+    //  and hands the table, copied to unmanaged memory, on through Thunks.
+    //
+    unsafe static void InternalSetThunks() {
+        global::tagDelegates f = new global::tagDelegates();
+        f.Load = Load;
+        f.NameIsEvent = NameIsEvent;
+        f.GetTypeFlags = GetTypeFlags;
+        f.GetTypeBuilder = GetTypeBuilder;
+        f.IsMember = IsMember;
+        f.IsInterfaceMethod = IsInterfaceMethod;
+        f.Destroy = Destroy;
+        f.GetDesc = GetDesc;
+        f.GetProperty = GetProperty;
+        f.SetProperty = SetProperty;
+        f.SetEventHandler = SetEventHandler;
+        f.SetEventHandlerWeak = SetEventHandlerWeak;
+        f.GetEventHandler = GetEventHandler;
+        f.GetField = GetField;
+        f.SetField = SetField;
+        f.IsType = IsType;
+        f.IsNamespace = IsNamespace;
+        f.IsTypeOrNamespace = IsTypeOrNamespace;
+        f.NewWorkspace = NewWorkspace;
+        f.NewNamespace = NewNamespace;
+        f.EmitFunction = EmitFunction;
+        f.EmitField = EmitField;
+        f.EmitEvent = EmitEvent;
+        f.RaiseEvent = RaiseEvent;
+        f.GetEventArgs = GetEventArgs;
+        f.FinalizeNamespace = FinalizeNamespace;
+        f.FinalizeWorkspace = FinalizeWorkspace;
+        f.CreateTelsalinException = CreateTelsalinException;
+        f.CreateException = CreateException;
+        f.CallBaseConstructor = CallBaseConstructor;
+        f.GetMethodDisplayForm = GetMethodDisplayForm;
+        f.ExecuteMethod = ExecuteMethod;
+        f.BridgeStop = BridgeStop;
+        f.LoadAssembly = LoadAssembly;
+        f.LoadAssemblies = LoadAssemblies;
+        f.Cast = Cast;
+        f.Compact = Compact;
+        f.ListAllMetaData = ListAllMetaData;
+        f.InstallMetaDataForType = InstallMetaDataForType;
+        f.InUse = InUse;
+        f.DisplayException = DisplayException;
+        f.SameReference = SameReference;
+        f.ReadUnicodeFile = ReadUnicodeFile;
+        f.DupHandle = DupHandle;
+        f._Sync = _Sync;
+        f._ToString = _ToString;
+        f.InSysError = InSysError;
+        f.Break = Break;
+        f.GetConstructors = GetConstructors;
+        f.SortRefArray = SortRefArray;
+        f.EmitDestroy = EmitDestroy;
+        f.EnumeratorCreate = EnumeratorCreate;
+        f.EnumeratorGetNext = EnumeratorGetNext;
+        f.EnumeratorGetAll = EnumeratorGetAll;
+        f.GetBaseImplementation = GetBaseImplementation;
+        f.ClearAppDomain = ClearAppDomain;
+        f.GetNthStackSection = GetNthStackSection;
+        f.delObjectToPock = delObjectToPock;
+        f.FindMethodMatch = FindMethodMatch;
+        f.FindBaseConstructorMatch = FindBaseConstructorMatch;
+        f.FindPropMatch = FindPropMatch;
+        f.CreateNetThread = CreateNetThread;
+        f.AbortNetThread = AbortNetThread;
+        f.SetThunks = SetThunks;
+        f.ExitApplication = ExitApplication;
+        f.RemoveAllEvents = RemoveAllEvents;
+        f.GetControlHandle = GetControlHandle;
+        f.GetMembers = GetMembers;
+        f.GetDefaultProperty = GetDefaultProperty;
+        f.SetDefaultProperty = SetDefaultProperty;
+        f.FindNetDefaultProp = FindNetDefaultProp;
+        f.GetMyType = GetMyType;
+        f.GetClassTree = GetClassTree;
+        f.GetMemberFlags = GetMemberFlags;
+        f.FindOverrideTargets = FindOverrideTargets;
+        f.CheckThreadAbort = CheckThreadAbort;
+        f.ClassImplementsMember = ClassImplementsMember;
+        f.NetControlLoad = NetControlLoad;
+        f.NetControlGetIUnknown = NetControlGetIUnknown;
+        f.SetDataTableContents = SetDataTableContents;
+        f.GetDataTableContents = GetDataTableContents;
+        f.SenseSearch = SenseSearch;
+        f.NewDataBoundHandler = NewDataBoundHandler;
+        f.DataBoundSendChanged = DataBoundSendChanged;
+        f.GetAppDomainHandle = GetAppDomainHandle;
+        f.CallDispose = CallDispose;
+        f.DumpObjectsToPocket = DumpObjectsToPocket;
+        Fns = f;
+        IntPtr p = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(global::tagDelegates)));
+        Marshal.StructureToPtr(f, p, false);
+        Thunks = (long)p;
     }
 
     //

@@ -139,8 +139,9 @@ internal struct stat {
 };
 
 [StructLayout(LayoutKind.Sequential, Size = 56)]
-internal struct tagDYALOGWORKSPACEINFO {
-	private long data;
+internal unsafe struct tagDYALOGWORKSPACEINFO {
+	public Pocket* VerInfoVal;
+	public void* KeyFile;
 }
 
 [StructLayout(LayoutKind.Sequential, Size = 64)]
@@ -158,6 +159,63 @@ internal struct tagGCHANDLE {
 	private long data;
 }
 
+internal unsafe delegate int del_AbortNetThread(void* pThis, sTelsalinInterfaces* interfaces, void* map, int del);
+internal unsafe delegate int del_Break(void* pThis, sTelsalinInterfaces* interfaces, char* str);
+internal unsafe delegate int del_BridgeStop(void* pThis, sTelsalinInterfaces* interfaces);
+internal unsafe delegate int del_CallBaseConstructor(void* pThis, sTelsalinInterfaces* interfaces, ExecuteMethodArgs* args);
+internal unsafe delegate int del_CallDispose(void* pThis, sTelsalinInterfaces* interfaces, tagGCHANDLE** handles, ulong n);
+internal unsafe delegate tagGCHANDLE* del_Cast(void* pThis, sTelsalinInterfaces* interfaces, int code, tagGCHANDLE* type, tagGCHANDLE* handle, LOCALP* args);
+internal unsafe delegate int del_CheckThreadAbort(void* pThis, sTelsalinInterfaces* interfaces);
+[return: MarshalAs(UnmanagedType.U1)]
+internal unsafe delegate bool del_ClassImplementsMember(void* pThis, sTelsalinInterfaces* interfaces, tagGCHANDLE* cType, tagGCHANDLE* iType, char* name, ulong n_len);
+internal unsafe delegate int del_ClearAppDomain(void* pThis, sTelsalinInterfaces* interfaces);
+internal unsafe delegate int del_Compact(void* pThis, sTelsalinInterfaces* interfaces);
+internal unsafe delegate tagGCHANDLE* del_CreateException(void* pThis, sTelsalinInterfaces* interfaces, LOCALP* lp);
+internal unsafe delegate int del_CreateNetThread(void* pThis, sTelsalinInterfaces* interfaces, void* map);
+internal unsafe delegate tagGCHANDLE* del_CreateTelsalinException(void* pThis, sTelsalinInterfaces* interfaces, int error, char* msg, char* stack, char* source);
+internal delegate void del_CreateTypedDelegate();
+internal unsafe delegate int del_DataBoundSendChanged(void* pThis, sTelsalinInterfaces* interfaces, tagGCHANDLE* handler, DATA_HANDLER_UPDATE* info);
+internal unsafe delegate int del_Destroy(void* pThis, sTelsalinInterfaces* interfaces, tagGCHANDLE* handle);
+internal unsafe delegate int del_DisplayException(void* pThis, sTelsalinInterfaces* interfaces, tagGCHANDLE* handle, int debug);
+internal unsafe delegate int del_DumpObjectsToPocket(void* pThis, sTelsalinInterfaces* interfaces, LOCALP* lp);
+internal unsafe delegate tagGCHANDLE* del_DupHandle(void* pThis, sTelsalinInterfaces* interfaces, tagGCHANDLE* handle);
+internal unsafe delegate void del_EmitDestroy(void* pThis, sTelsalinInterfaces* interfaces, tagGCHANDLE* hEmit);
+internal unsafe delegate int del_EmitEvent(void* pThis, sTelsalinInterfaces* interfaces, tagGCHANDLE* ws, tagGCHANDLE* ns, LOCALP* event_);
+internal unsafe delegate int del_EmitField(void* pThis, sTelsalinInterfaces* interfaces, tagGCHANDLE* ws, tagGCHANDLE* ns, LOCALP* fld, ulong flags);
+internal unsafe delegate int del_EmitFunction(void* pThis, sTelsalinInterfaces* interfaces, tagGCHANDLE* ws, tagGCHANDLE* ns, LOCALP* Fn);
+internal unsafe delegate tagGCHANDLE* del_EnumeratorCreate(void* pThis, sTelsalinInterfaces* interfaces, tagGCHANDLE* handle);
+internal unsafe delegate int del_EnumeratorGetAll(void* pThis, sTelsalinInterfaces* interfaces, tagGCHANDLE* handle, LOCALP* lp);
+internal unsafe delegate int del_EnumeratorGetNext(void* pThis, sTelsalinInterfaces* interfaces, tagGCHANDLE* handle, LOCALP* lp);
+internal unsafe delegate int del_ExecuteMethod(void* pThis, sTelsalinInterfaces* interfaces, ExecuteMethodArgs* args);
+internal unsafe delegate int del_ExitApplication(void* pThis, sTelsalinInterfaces* interfaces, int n);
+internal unsafe delegate int del_FinalizeNamespace(void* pThis, sTelsalinInterfaces* interfaces, tagGCHANDLE* hEmit);
+internal unsafe delegate tagGCHANDLE* del_FinalizeWorkspace(void* pThis, sTelsalinInterfaces* interfaces, tagGCHANDLE* hEmit, char* name, char* resource, char* wsid);
+internal unsafe delegate int del_FindBaseConstructorMatch(void* pThis, sTelsalinInterfaces* interfaces, tagNET_FROM_APL* from_apl);
+internal unsafe delegate int del_FindMethodMatch(void* pThis, sTelsalinInterfaces* interfaces, tagNET_FROM_APL* from_apl);
+internal unsafe delegate tagGCHANDLE* del_FindNetDefaultProp(void* pThis, sTelsalinInterfaces* interfaces, tagGCHANDLE* handle, tagGCHANDLE* type, uint* fnsyn);
+internal unsafe delegate uint del_FindOverrideTargets(void* pThis, sTelsalinInterfaces* interfaces, tagGCHANDLE* type, tagGCHANDLE* asms, LOCALP* Fn);
+internal unsafe delegate int del_FindPropMatch(void* pThis, sTelsalinInterfaces* interfaces, tagNET_FROM_APL* from_apl);
+internal unsafe delegate tagGCHANDLE* del_GetAppDomainHandle(void* pThis, sTelsalinInterfaces* interfaces);
+internal unsafe delegate tagGCHANDLE* del_GetBaseImplementation(void* pThis, sTelsalinInterfaces* interfaces, tagGCHANDLE* handle, tagGCHANDLE* type);
+internal delegate void del_GetBridgeInfo();
+internal unsafe delegate int del_GetClassTree(void* pThis, sTelsalinInterfaces* interfaces, tagGCHANDLE* handle, tagGCHANDLE* type, LOCALP* rslt);
+internal unsafe delegate tagGCHANDLE* del_GetConstructors(void* pThis, sTelsalinInterfaces* interfaces, tagGCHANDLE* type, int* flags);
+internal unsafe delegate long del_GetControlHandle(void* pThis, sTelsalinInterfaces* interfaces, tagGCHANDLE* handle);
+internal unsafe delegate int del_GetDataTableContents(void* pThis, sTelsalinInterfaces* interfaces, tagGCHANDLE* handle, LOCALP* data, LOCALP* flags);
+internal unsafe delegate int del_GetDefaultProperty(void* pThis, sTelsalinInterfaces* interfaces, tagGCHANDLE* handle, tagGCHANDLE* type, LOCALP* lp);
+internal unsafe delegate int del_GetDesc(void* pThis, sTelsalinInterfaces* interfaces, tagGCHANDLE* handle, tagGCHANDLE* type, char* cp, int len, int full);
+internal unsafe delegate int del_GetEventArgs(void* pThis, sTelsalinInterfaces* interfaces, tagGCHANDLE* handle, char* name, LOCALP* args, tagGCHANDLE** iargs, tagGCHANDLE** imethod);
+internal unsafe delegate int del_GetEventHandler(void* pThis, sTelsalinInterfaces* interfaces, tagGCHANDLE* handle, int idx, tagGCHANDLE* events, char* name);
+internal delegate void del_GetExceptionMessage();
+internal unsafe delegate int del_GetField(void* pThis, sTelsalinInterfaces* interfaces, tagGCHANDLE* handle, tagGCHANDLE* method, LOCALP* args);
+internal unsafe delegate uint del_GetMemberFlags(void* pThis, sTelsalinInterfaces* interfaces, tagGCHANDLE* handle, char* name, ulong len);
+internal unsafe delegate Pocket* del_GetMembers(void* pThis, sTelsalinInterfaces* interfaces, tagGCHANDLE* handle, tagGCHANDLE* type, int classes, int NonPublic, char* cp);
+internal unsafe delegate int del_GetMethodDisplayForm(void* pThis, sTelsalinInterfaces* interfaces, GetMethodDisplayFormArgs* args);
+internal unsafe delegate tagGCHANDLE* del_GetMyType(void* pThis, sTelsalinInterfaces* interfaces, tagGCHANDLE* ptype, tagGCHANDLE* ac, char* name);
+internal unsafe delegate Pocket* del_GetNthStackSection(void* pThis, sTelsalinInterfaces* interfaces, int n);
+internal unsafe delegate int del_GetProperty(void* pThis, sTelsalinInterfaces* interfaces, tagGCHANDLE* handle, tagGCHANDLE* method, LOCALP* args);
+internal unsafe delegate tagGCHANDLE* del_GetTypeBuilder(void* pThis, sTelsalinInterfaces* interfaces, tagGCHANDLE* handle);
+internal unsafe delegate uint del_GetTypeFlags(void* pThis, sTelsalinInterfaces* interfaces, tagGCHANDLE* handle);
 internal unsafe delegate tagGCHANDLE* del_GetTypeOf(void* pThis, sTelsalinInterfaces* interfaces, tagGCHANDLE* handle, char* name);
 internal unsafe delegate int del_InSysError(void* pThis, sTelsalinInterfaces* interfaces, int kind, int bit);
 internal unsafe delegate int del_InUse(void* pThis, sTelsalinInterfaces* interfaces, tagGCHANDLE* handle);
