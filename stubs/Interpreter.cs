@@ -4,6 +4,11 @@
 // host imports that the bridge calls (ObjectToPock, PockToObject, OutputStatusString).
 // APL values are held as .NET values: numbers, strings, object[] for nested vectors, rank-2
 // arrays for matrices. A Pocket holds one value (through a GCHandle); a LOCALP holds a Pocket*.
+//
+// What the interpreter hands in, and what the bridge answers, as this stand-in lays it out:
+//   LoadAssemblies names     the using-list, one entry a line ('\n'), each "namespace,assembly";
+//                            the assembly a file or assembly name, none for mscorlib's
+//   IsTypeOrNamespace        1 a type, 2 a namespace, 0 neither
 using System;
 using System.Runtime.InteropServices;
 

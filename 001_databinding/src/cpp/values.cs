@@ -18,7 +18,15 @@ static unsafe partial class Module1 {
     public static int _GetDataTableContents(sTelsalinInterfaces* sdyalog, tagGCHANDLE* handle, LOCALP* data, LOCALP* flags) { throw new NotImplementedException(ValuesIssue); }
     public static tagGCHANDLE* _CreateTelsalinException(int error, char* msg, char* stack, char* source) { throw new NotImplementedException(ValuesIssue); }
     public static tagGCHANDLE* _CreateException(LOCALP* lp) { throw new NotImplementedException(ValuesIssue); }
-    public static void _DisplayException(sTelsalinInterfaces* sdyalog, Exception e, int debug) { throw new NotImplementedException(ValuesIssue); }
     public static void _InSysError() { throw new NotImplementedException(ValuesIssue); }
     public static Pocket* _GetNthStackSection(sTelsalinInterfaces* sdyalog, int n) { throw new NotImplementedException(ValuesIssue); }
+
+    //
+    //  _DisplayException - the exception's message (with debug, all of it and
+    //  its stack) written to the session.
+    //
+    public static void _DisplayException(sTelsalinInterfaces* sdyalog, Exception e, int debug) {
+        if (null != e)
+            OutputStatusString(sdyalog, 0, 0 != debug ? e.ToString() : e.Message, 4);
+    }
 }

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Reflection;
 
 public class Globals {
-    static Dictionary<Assembly, AssemblyMetaDataCache> createdCaches;
+    internal static Dictionary<Assembly, AssemblyMetaDataCache> createdCaches;
     public static AssemblyMetaDataCache CCCheck(Assembly ass) {
         AssemblyMetaDataCache ac = null;
 
