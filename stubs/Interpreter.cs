@@ -9,6 +9,14 @@
 //   LoadAssemblies names     the using-list, one entry a line ('\n'), each "namespace,assembly";
 //                            the assembly a file or assembly name, none for mscorlib's
 //   IsTypeOrNamespace        1 a type, 2 a namespace, 0 neither
+//   arguments (LOCALP*)      a Pocket holding object[], one element an argument
+//   ExecuteMethodArgs        +0 object handle (0: static)  +8 type handle (0: the object's)
+//                            +16 char* method name  +24 LOCALP* arguments  +32 LOCALP* result
+//                            +40 exception handle (out)  +48 constructor handle (CallBaseConstructor)
+//   tagNET_FROM_APL          +0 type handle  +8 char* name  +16 LOCALP* arguments
+//                            +24 handle of the method, constructor or property that fits (out)
+//   GetConstructors flags    1 one takes no arguments, 2 one takes some
+//   FindNetDefaultProp fnsyn 1 it exists, 2 it takes index arguments, 4 it can be read
 using System;
 using System.Runtime.InteropServices;
 
@@ -54,5 +62,30 @@ static unsafe partial class Module1 {
 
     public static void OutputStatusString(sTelsalinInterfaces* sdyalog, int window, string msg, int kind) {
         Console.Out.WriteLine(msg);
+    }
+
+    public static void FillExecuteMethodArgs(ExecuteMethodArgs* a, tagGCHANDLE* o, tagGCHANDLE* type, char* name, LOCALP* args, LOCALP* result, tagGCHANDLE* ctor) {
+        byte* b = (byte*)a;
+        *(tagGCHANDLE**)b = o;
+        *(tagGCHANDLE**)(b + 8) = type;
+        *(char**)(b + 16) = name;
+        *(LOCALP**)(b + 24) = args;
+        *(LOCALP**)(b + 32) = result;
+        *(tagGCHANDLE**)(b + 40) = null;
+        *(tagGCHANDLE**)(b + 48) = ctor;
+    }
+
+    public static tagGCHANDLE* ExecuteMethodException(ExecuteMethodArgs* a) {
+        return *(tagGCHANDLE**)((byte*)a + 40);
+    }
+
+    public static void FillNetFromApl(tagNET_FROM_APL* f, tagGCHANDLE* type, char* name, LOCALP* args) {
+        *(tagGCHANDLE**)f = type;
+        *(char**)((byte*)f + 8) = name;
+        *(LOCALP**)((byte*)f + 16) = args;
+    }
+
+    public static tagGCHANDLE* NetFromAplMatch(tagNET_FROM_APL* f) {
+        return *(tagGCHANDLE**)((byte*)f + 24);
     }
 }
