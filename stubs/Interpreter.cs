@@ -17,6 +17,10 @@
 //                            +24 handle of the method, constructor or property that fits (out)
 //   GetConstructors flags    1 one takes no arguments, 2 one takes some
 //   FindNetDefaultProp fnsyn 1 it exists, 2 it takes index arguments, 4 it can be read
+//   IsMember, GetMemberFlags kind bits: 1 method, 2 property, 4 field, 8 event, 16 nested class
+//   FindOverrideTargets Fn   a Pocket holding object[] { name, number of arguments }
+//   GetMethodDisplayFormArgs +0 object handle  +8 type handle  +16 char* method name
+//                            +24 LOCALP* result
 using System;
 using System.Runtime.InteropServices;
 
@@ -87,5 +91,12 @@ static unsafe partial class Module1 {
 
     public static tagGCHANDLE* NetFromAplMatch(tagNET_FROM_APL* f) {
         return *(tagGCHANDLE**)((byte*)f + 24);
+    }
+
+    public static void FillGetMethodDisplayFormArgs(GetMethodDisplayFormArgs* a, tagGCHANDLE* o, tagGCHANDLE* type, char* name, LOCALP* result) {
+        *(tagGCHANDLE**)a = o;
+        *(tagGCHANDLE**)((byte*)a + 8) = type;
+        *(char**)((byte*)a + 16) = name;
+        *(LOCALP**)((byte*)a + 24) = result;
     }
 }

@@ -26,6 +26,16 @@ static unsafe partial class Module1 {
         return Assembly.Load(name);
     }
 
+    //
+    //  CopyString - as much of s as fits in len characters, NUL ended.
+    //
+    static void CopyString(string s, char* buf, ulong len) {
+        if (0 == len) return;
+        int n = (int)Math.Min((ulong)s.Length, len - 1);
+        Marshal.Copy(s.ToCharArray(), 0, (IntPtr)buf, n);
+        buf[n] = '\0';
+    }
+
     static string Qualify(string ns, string name) {
         return 0 == ns.Length ? name : 0 == name.Length ? ns : ns + "." + name;
     }
@@ -35,11 +45,7 @@ static unsafe partial class Module1 {
             Globals.CCCheck(LoadAssemblyByName(new string(file)));
             return 1;
         } catch (Exception e) {
-            if (elen > 0) {
-                int n = (int)Math.Min((ulong)e.Message.Length, elen - 1);
-                Marshal.Copy(e.Message.ToCharArray(), 0, (IntPtr)ebuf, n);
-                ebuf[n] = '\0';
-            }
+            CopyString(e.Message, ebuf, elen);
             return 0;
         }
     }
