@@ -19,6 +19,9 @@
 //   FindNetDefaultProp fnsyn 1 it exists, 2 it takes index arguments, 4 it can be read
 //   IsMember, GetMemberFlags kind bits: 1 method, 2 property, 4 field, 8 event, 16 nested class
 //   FindOverrideTargets Fn   a Pocket holding object[] { name, number of arguments }
+//   Cast code                0 the APL value in args, 1 the object of the handle
+//   ReadUnicodeFile bytes    at most that many bytes read; less than 0: the whole file
+//   SetDataTableContents     data: a matrix (object[,]); flags: 1 keep the rows there are
 //   GetMethodDisplayFormArgs +0 object handle  +8 type handle  +16 char* method name
 //                            +24 LOCALP* result
 using System;
