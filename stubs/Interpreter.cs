@@ -4,6 +4,8 @@
 // host imports that the bridge calls (ObjectToPock, PockToObject, OutputStatusString).
 // APL values are held as .NET values: numbers, strings, object[] for nested vectors, rank-2
 // arrays for matrices. A Pocket holds one value (through a GCHandle); a LOCALP holds a Pocket*.
+// APL functions that the bridge calls back are named functions that the host registers here
+// (RegisterAplFunction); RunAplFunction runs one by name with its arguments.
 //
 // What the interpreter hands in, and what the bridge answers, as this stand-in lays it out:
 //   LoadAssemblies names     the using-list, one entry a line ('\n'), each "namespace,assembly";
@@ -22,9 +24,12 @@
 //   Cast code                0 the APL value in args, 1 the object of the handle
 //   ReadUnicodeFile bytes    at most that many bytes read; less than 0: the whole file
 //   SetDataTableContents     data: a matrix (object[,]); flags: 1 keep the rows there are
+//   SetEventHandler events   a Hashtable: event name -> the APL function that handles it
+//   GetEventArgs             iargs: Type[] of the arguments; imethod: the delegate's Invoke
 //   GetMethodDisplayFormArgs +0 object handle  +8 type handle  +16 char* method name
 //                            +24 LOCALP* result
 using System;
+using System.Collections.Generic;
 using System.Runtime.InteropServices;
 
 public struct Pocket {
@@ -57,6 +62,18 @@ public struct _RTL_CRITICAL_SECTION { private long _opaque; }
 public struct IUnknown { private long _opaque; }
 
 static unsafe partial class Module1 {
+    static Dictionary<string, Func<object[], object>> aplFunctions = new Dictionary<string, Func<object[], object>>();
+
+    public static void RegisterAplFunction(string name, Func<object[], object> fn) {
+        lock (aplFunctions) aplFunctions[name] = fn;
+    }
+
+    public static object RunAplFunction(sTelsalinInterfaces* sdyalog, string name, object[] args) {
+        Func<object[], object> fn;
+        lock (aplFunctions) fn = aplFunctions[name];
+        return fn(args);
+    }
+
     public static Pocket* ObjectToPock(sTelsalinInterfaces* sdyalog, object value) {
         Pocket* p = (Pocket*)Marshal.AllocHGlobal(sizeof(Pocket));
         p->value = GCHandle.ToIntPtr(GCHandle.Alloc(value));

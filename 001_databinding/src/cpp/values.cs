@@ -155,11 +155,7 @@ static unsafe partial class Module1 {
     //
     public static void _InSysError() {
         if (null != EventDictionary.all) {
-            foreach (EventDictionary e in EventDictionary.all) {
-                object src = e.src.Target;
-                EventInfo ei = null == src ? null : src.GetType().GetEvent(e.name);
-                if (null != ei) ei.RemoveEventHandler(src, e.del);
-            }
+            foreach (EventDictionary e in EventDictionary.all) Detach(e);
             EventDictionary.all.Clear();
         }
         _BridgeStop();
