@@ -26,6 +26,12 @@
 //   SetDataTableContents     data: a matrix (object[,]); flags: 1 keep the rows there are
 //   SetEventHandler events   a Hashtable: event name -> the APL function that handles it
 //   GetEventArgs             iargs: Type[] of the arguments; imethod: the delegate's Invoke
+//   tagDYALOGWORKSPACEINFO   KeyFile: a block whose characters at +4680 are the key file's path
+//   NewNamespace ints        the interfaces' names, comma separated
+//   EmitFunction Fn          object[] { name, result type (null: none), object[] parameter
+//                            types, the APL function that it runs }
+//   EmitField fld, flags     object[] { name, type }; flags 1: static
+//   EmitEvent event_         object[] { name, delegate type }
 //   GetMethodDisplayFormArgs +0 object handle  +8 type handle  +16 char* method name
 //                            +24 LOCALP* result
 using System;
@@ -118,5 +124,11 @@ static unsafe partial class Module1 {
         *(tagGCHANDLE**)((byte*)a + 8) = type;
         *(char**)((byte*)a + 16) = name;
         *(LOCALP**)((byte*)a + 24) = result;
+    }
+
+    public static void* KeyFileBlock(string path) {
+        char* b = (char*)Marshal.AllocHGlobal(4680 + 2 * (path.Length + 1));
+        Marshal.Copy((path + "\0").ToCharArray(), 0, (IntPtr)(b + 4680 / 2), path.Length + 1);
+        return b;
     }
 }

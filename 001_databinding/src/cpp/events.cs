@@ -20,7 +20,7 @@ static unsafe partial class Module1 {
         }
     }
 
-    static object ResultAs(object r, Type t) {
+    public static object ResultAs(object r, Type t) {
         object v;
         return ConvertArg(r, t, out v) ? v : r;
     }
@@ -31,7 +31,7 @@ static unsafe partial class Module1 {
         foreach (ParameterInfo p in invoke.GetParameters()) ps.Add(Expression.Parameter(p.ParameterType, p.Name));
         Expression body = Expression.Call(Expression.Constant(call), typeof(EventCall).GetMethod("Call"), Expression.NewArrayInit(typeof(object), ps.ConvertAll(p => (Expression)Expression.Convert(p, typeof(object)))));
         if (!TelsalinNet.Utils.IsVoid(invoke.ReturnType))
-            body = Expression.Convert(Expression.Call(typeof(Module1).GetMethod("ResultAs", BindingFlags.NonPublic | BindingFlags.Static), body, Expression.Constant(invoke.ReturnType)), invoke.ReturnType);
+            body = Expression.Convert(Expression.Call(typeof(Module1).GetMethod("ResultAs"), body, Expression.Constant(invoke.ReturnType)), invoke.ReturnType);
         return Expression.Lambda(type, body, ps).Compile();
     }
 

@@ -142,6 +142,12 @@ internal struct stat {
 internal unsafe struct tagDYALOGWORKSPACEINFO {
 	public Pocket* VerInfoVal;
 	public void* KeyFile;
+	public char* Name;
+	public char* File;
+	public char* CommandLine;
+	public int Flags;
+	public int Debug;
+	public int Isolation;
 }
 
 [StructLayout(LayoutKind.Sequential, Size = 64)]
