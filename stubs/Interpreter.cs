@@ -32,6 +32,7 @@
 //                            types, the APL function that it runs }
 //   EmitField fld, flags     object[] { name, type }; flags 1: static
 //   EmitEvent event_         object[] { name, delegate type }
+//   NetControlGetIUnknown    the container's COM IUnknown (Marshal.GetIUnknownForObject)
 //   GetMethodDisplayFormArgs +0 object handle  +8 type handle  +16 char* method name
 //                            +24 LOCALP* result
 using System;

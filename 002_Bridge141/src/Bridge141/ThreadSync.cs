@@ -103,7 +103,7 @@ public class ThreadSync
     int i=1;
 
     do {
-      ThreadState state=_thread.ThreadState;
+      ThreadState state=_thread.ThreadState & ~ThreadState.AbortRequested;
       if (state == ThreadState.Stopped || state == ThreadState.Aborted)
 	break;  // This thread has died
 
@@ -117,7 +117,7 @@ public class ThreadSync
 
     } while (i<200);	    
 
-    switch(_thread.ThreadState)
+    switch(_thread.ThreadState & ~ThreadState.AbortRequested)
       {
       case ThreadState.Stopped:
       case ThreadState.Aborted:
