@@ -33,6 +33,12 @@
 //   EmitField fld, flags     object[] { name, type }; flags 1: static
 //   EmitEvent event_         object[] { name, delegate type }
 //   NetControlGetIUnknown    the container's COM IUnknown (Marshal.GetIUnknownForObject)
+//   DATA_HANDLER_INFO        +0 kind (0 vector, 1 namespace, 2 table)  +4 id  +8 token
+//                            +12 the handler's handle (out)  +20 parent handler's handle
+//                            +28 rows  +32 cols  +36 source row  +40 source col (in the parent)
+//                            +48 Pocket* of the names (object[])  +76 the name's characters
+//   DATA_HANDLER_UPDATE      +0 new count (-1 the same)  +8 Pocket* changed indices (int[],
+//                            0: all)  +16 char* name
 //   GetMethodDisplayFormArgs +0 object handle  +8 type handle  +16 char* method name
 //                            +24 LOCALP* result
 using System;
@@ -131,5 +137,29 @@ static unsafe partial class Module1 {
         char* b = (char*)Marshal.AllocHGlobal(4680 + 2 * (path.Length + 1));
         Marshal.Copy((path + "\0").ToCharArray(), 0, (IntPtr)(b + 4680 / 2), path.Length + 1);
         return b;
+    }
+
+    public static void FillDataHandlerInfo(DATA_HANDLER_INFO* info, int kind, int id, int token, int parent, int rows, int cols, int sourceRow, int sourceCol, object[] names, string name) {
+        byte* b = (byte*)info;
+        *(int*)b = kind;
+        *(int*)(b + 4) = id;
+        *(int*)(b + 8) = token;
+        *(int*)(b + 20) = parent;
+        *(int*)(b + 28) = rows;
+        *(int*)(b + 32) = cols;
+        *(int*)(b + 36) = sourceRow;
+        *(int*)(b + 40) = sourceCol;
+        *(Pocket**)(b + 48) = ObjectToPock(null, names);
+        Marshal.Copy((name + "\0").ToCharArray(), 0, (IntPtr)(b + 76), name.Length + 1);
+    }
+
+    public static int DataHandlerInfoHandle(DATA_HANDLER_INFO* info) {
+        return *(int*)((byte*)info + 12);
+    }
+
+    public static void FillDataHandlerUpdate(DATA_HANDLER_UPDATE* update, int count, int[] indices, char* name) {
+        *(int*)update = count;
+        *(Pocket**)((byte*)update + 8) = null == indices ? null : ObjectToPock(null, indices);
+        *(char**)((byte*)update + 16) = name;
     }
 }

@@ -33,8 +33,16 @@ public partial class DataBoundHandler {
     return HandlerAdd(_name, -1, value, true);
   }
 
+  /// <easdll>raises ElementChanged here and up the parents, the path from
+  ///   the base of the APL structure growing with each handler's tag.</easdll>
   public virtual void InnerChanged(int index, string name, ArrayList path) {
-    throw new NotImplementedException("issue 10: Data binding: .NET controls bound to APL arrays");
+    path.Insert(0, Tag());
+    if (onElementChanged != null) {
+      onElementChanged(this, new ElementChangedEventArgs(name, string.Join(".", path.ToArray()), path.ToArray(), index));
+    }
+    if (_parent != null) {
+      _parent.InnerChanged(index, name, path);
+    }
   }
 }
 }

@@ -107,7 +107,13 @@ ITelsalinCollection {
 
     public virtual unsafe void Init(sTelsalinInterfaces* sdyalog, DATA_HANDLER_INFO* info)
 {
-      throw new NotImplementedException("issue 10: Data binding: .NET controls bound to APL arrays");
+      HandlerInit(sdyalog, (tagGCHANDLE*)*(int*)((byte*)info + 20), *(int*)((byte*)info + 4), *(int*)((byte*)info + 8), *(int*)((byte*)info + 28), *(int*)((byte*)info + 32), new string((char*)((byte*)info + 76)));
+      int n = MyProperties()._prop_names.Length;
+      _prop_dirty = new bool[n];
+      _prop_value = new object[n];
+      for (int i = 0; i < n; ++i) {
+        _prop_dirty[i] = true;
+      }
     }
 
     public override void OnChanged(int index, string name) {

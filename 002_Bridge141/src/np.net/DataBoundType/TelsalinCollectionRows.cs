@@ -26,13 +26,26 @@ public partial class TelsalinCollection<T>
 	{
 		CollectionAdd(value);
 	}
-	bool RemoveBy(T value, int index)
+	unsafe bool RemoveBy(T value, int index)
 	{
-		throw new NotImplementedException("issue 10: Data binding: .NET controls bound to APL arrays");
+		int* pick = stackalloc int[64];
+		if (0 != HandlerRemoveRow(index, pick, GetPickVector(pick)))
+			return false;
+		_RowsByToken.Remove(value.GetToken());
+		UpdateRowsForDelete(index);
+		ResetRowsByIndex();
+		InnerCollectionChanged(InnerCollectionChangedType.RowDeleted, index);
+		return true;
 	}
-	void CollectionAdd(T value)
+	unsafe void CollectionAdd(T value)
 	{
-		throw new NotImplementedException("issue 10: Data binding: .NET controls bound to APL arrays");
+		int* pick = stackalloc int[64];
+		int row = HandlerAddRow(-1, pick, GetPickVector(pick), value.ItemArray(false));
+		value.RowInit(this, row);
+		value.SetToken(_token++);
+		_RowsByToken.Add(value.GetToken(), value);
+		ResetRowsByIndex();
+		InnerCollectionChanged(InnerCollectionChangedType.RowInserted, row);
 	}
 }
 }
