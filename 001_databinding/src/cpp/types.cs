@@ -55,7 +55,7 @@ static unsafe partial class Module1 {
     //  line, each "namespace,assembly" (no assembly: mscorlib's).
     //
     public static tagGCHANDLE* _LoadAssemblies(sTelsalinInterfaces* sdyalog, tagGCHANDLE* domain, tagGCHANDLE* ac, char* names) {
-        UsingList list = GetSavedObject(ac) as UsingList ?? new UsingList();
+        UsingList given = GetSavedObject(ac) as UsingList, list = given ?? new UsingList();
         foreach (string entry in new string(names).Split('\n')) {
             int comma = entry.IndexOf(',');
             string ns = (comma < 0 ? entry : entry.Substring(0, comma)).Trim();
@@ -64,7 +64,7 @@ static unsafe partial class Module1 {
             Assembly a = 0 == asm.Length ? typeof(object).Assembly : LoadAssemblyByName(asm);
             list.Add(new KeyValuePair<string, AssemblyMetaDataCache>(ns, Globals.CCCheck(a)));
         }
-        return null != GetSavedObject(ac) ? ac : SaveObject(list);
+        return null != given ? ac : SaveObject(list);
     }
 
     public static Type _IsType(tagGCHANDLE* ac, char* cp) {
