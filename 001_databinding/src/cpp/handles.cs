@@ -92,15 +92,14 @@ static unsafe partial class Module1 {
     //  handle and its object.
     //
     public static void _DumpObjectsToPocket(sTelsalinInterfaces* sdyalog, LOCALP* lp) {
-        List<int> ids = new List<int>();
         lock (saved) {
+            object[,] dump = new object[saved.Count - 1 - free.Count, 2];
+            int i = 0;
             for (int id = 1; id < saved.Count; ++id)
-                if (null != saved[id]) ids.Add(id);
-            object[,] dump = new object[ids.Count, 2];
-            for (int i = 0; i < ids.Count; ++i) {
-                dump[i, 0] = ids[i];
-                dump[i, 1] = saved[ids[i]];
-            }
+                if (null != saved[id]) {
+                    dump[i, 0] = id;
+                    dump[i++, 1] = saved[id];
+                }
             lp->p = ObjectToPock(sdyalog, dump);
         }
     }

@@ -163,9 +163,13 @@ static unsafe partial class Module1 {
         return null == m ? 0 : 1;
     }
 
-    public static int _FindMethodMatch(sTelsalinInterfaces* sdyalog, tagNET_FROM_APL* from_apl) {
+    static MemberInfo[] Named(tagNET_FROM_APL* from_apl, MemberTypes kind) {
         Type t = (Type)GetSavedObject(*(tagGCHANDLE**)from_apl);
-        return FindMatch(sdyalog, from_apl, t.GetMember(new string(*(char**)((byte*)from_apl + 8)), MemberTypes.Method, BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static));
+        return t.GetMember(new string(*(char**)((byte*)from_apl + 8)), kind, BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static);
+    }
+
+    public static int _FindMethodMatch(sTelsalinInterfaces* sdyalog, tagNET_FROM_APL* from_apl) {
+        return FindMatch(sdyalog, from_apl, Named(from_apl, MemberTypes.Method));
     }
 
     public static int _FindBaseConstructorMatch(sTelsalinInterfaces* sdyalog, tagNET_FROM_APL* from_apl) {
@@ -176,8 +180,7 @@ static unsafe partial class Module1 {
     }
 
     public static int _FindPropMatch(sTelsalinInterfaces* sdyalog, tagNET_FROM_APL* from_apl) {
-        Type t = (Type)GetSavedObject(*(tagGCHANDLE**)from_apl);
-        return FindMatch(sdyalog, from_apl, t.GetMember(new string(*(char**)((byte*)from_apl + 8)), MemberTypes.Property, BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static));
+        return FindMatch(sdyalog, from_apl, Named(from_apl, MemberTypes.Property));
     }
 
     //
