@@ -10,9 +10,22 @@ public unsafe class ObjectTests {
         return lp;
     }
 
+    static tagGCHANDLE* Using() {
+        fixed (char* u = "System.Text\nSystem\nSystem.Runtime.InteropServices.ComTypes")
+            return Host.Thunk<del_LoadAssemblies>("LoadAssemblies")(null, null, null, null, u);
+    }
+
     static tagGCHANDLE* Load(string name, params object[] args) {
-        fixed (char* n = name) fixed (char* u = "System.Text")
-            return Host.Thunk<del_Load>("Load")(null, null, Host.Thunk<del_LoadAssemblies>("LoadAssemblies")(null, null, null, null, u), n, null, Args(args));
+        fixed (char* n = name)
+            return Host.Thunk<del_Load>("Load")(null, null, Using(), n, null, Args(args));
+    }
+
+    // The member handle that IsMember hands back for the name.
+    static tagGCHANDLE* Member(tagGCHANDLE* o, tagGCHANDLE* type, string name) {
+        int fnsyn;
+        tagGCHANDLE* list;
+        fixed (char* n = name) Host.Thunk<del_IsMember>("IsMember")(null, null, o, type, n, &fnsyn, &list, 0);
+        return list;
     }
 
     // Calls the method; answers its result, or the exception that it threw.
@@ -70,12 +83,15 @@ public unsafe class ObjectTests {
         Host.Thunk<del_SetProperty>("SetProperty")(null, null, sb, length, lp, 0);
         Assert.Equal("ab", Module1.GetSavedObject(sb).ToString());
 
-        Host.Thunk<del_GetField>("GetField")(null, null, null, Module1.SaveObject(typeof(Math).GetField("PI")), lp);
+        tagGCHANDLE* math;
+        fixed (char* n = "Math") Host.Thunk<del_IsType>("IsType")(null, null, Using(), n, &math);
+        Host.Thunk<del_GetField>("GetField")(null, null, null, Member(null, math, "PI"), lp);
         Assert.Equal(Math.PI, Module1.PockToObject(null, lp->p));
-        tagGCHANDLE* pair = Module1.SaveObject((1, 2));
+        tagGCHANDLE* time = Load("FILETIME"), low = Member(time, null, "dwLowDateTime");
         lp->p = Module1.ObjectToPock(null, 7.0);
-        Host.Thunk<del_SetField>("SetField")(null, null, pair, Module1.SaveObject(typeof((int, int)).GetField("Item1")), lp);
-        Assert.Equal((7, 2), Module1.GetSavedObject(pair));
+        Host.Thunk<del_SetField>("SetField")(null, null, time, low, lp);
+        Host.Thunk<del_GetField>("GetField")(null, null, time, low, lp);
+        Assert.Equal(7, Module1.PockToObject(null, lp->p));
 
         List<int> list = new List<int> { 1, 2 };
         tagGCHANDLE* h = Module1.SaveObject(list);

@@ -18,8 +18,8 @@ static unsafe partial class Module1 {
 
     //
     //  _IsMember - the kind bits of the public members of that name; their
-    //  handles into list and, in fnsyn, 1 it exists, 2 it takes arguments,
-    //  4 it gives a result.
+    //  handles into list (a field's own, as GetField and SetField take it)
+    //  and, in fnsyn, 1 it exists, 2 it takes arguments, 4 it gives a result.
     //
     public static int _IsMember(Type t, object o, char* name, int* fnsyn, tagGCHANDLE** list, int flags) {
         MemberInfo[] ms = t.GetMember(new string(name), AllPublic);
@@ -34,7 +34,7 @@ static unsafe partial class Module1 {
             else
                 *fnsyn |= MemberTypes.Field == m.MemberType ? 5 : 1;
         }
-        if (null != list) *list = SaveObject(0 < ms.Length ? ms : null);
+        if (null != list) *list = SaveObject(0 == ms.Length ? null : 4 == Kinds(ms) ? ms[0] : (object)ms);
         return (int)Kinds(ms);
     }
 
