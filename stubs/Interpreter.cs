@@ -26,7 +26,6 @@
 //   SetDataTableContents     data: a matrix (object[,]); flags: 1 keep the rows there are
 //   SetEventHandler events   a Hashtable: event name -> the APL function that handles it
 //   GetEventArgs             iargs: Type[] of the arguments; imethod: the delegate's Invoke
-//   tagDYALOGWORKSPACEINFO   KeyFile: a block whose characters at +4680 are the key file's path
 //   NewNamespace ints        the interfaces' names, comma separated
 //   EmitFunction Fn          object[] { name, result type (null: none), object[] parameter
 //                            types, the APL function that it runs }
@@ -131,12 +130,6 @@ static unsafe partial class Module1 {
         *(tagGCHANDLE**)((byte*)a + 8) = type;
         *(char**)((byte*)a + 16) = name;
         *(LOCALP**)((byte*)a + 24) = result;
-    }
-
-    public static void* KeyFileBlock(string path) {
-        char* b = (char*)Marshal.AllocHGlobal(4680 + 2 * (path.Length + 1));
-        Marshal.Copy((path + "\0").ToCharArray(), 0, (IntPtr)(b + 4680 / 2), path.Length + 1);
-        return b;
     }
 
     public static void FillDataHandlerInfo(DATA_HANDLER_INFO* info, int kind, int id, int token, int parent, int rows, int cols, int sourceRow, int sourceCol, object[] names, string name) {

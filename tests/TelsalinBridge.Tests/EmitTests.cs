@@ -16,7 +16,7 @@ public unsafe class EmitTests {
     // Exports a workspace with the class Calc; answers the saved assembly, loaded from its file.
     static Assembly Export(string name, string version, int flags, string key) {
         string file = Path.Combine(Path.GetTempPath(), name + ".dll");
-        tagDYALOGWORKSPACEINFO info = new tagDYALOGWORKSPACEINFO { Name = S(name), File = S(file), CommandLine = S("cmd"), Flags = flags, Debug = 1, KeyFile = Module1.KeyFileBlock(key) };
+        tagDYALOGWORKSPACEINFO info = new tagDYALOGWORKSPACEINFO { Name = S(name), File = S(file), CommandLine = S("cmd"), Flags = flags, Debug = 1, KeyFile = S(key) };
         info.VerInfoVal = Module1.ObjectToPock(null, new string[,] { { "AssemblyVersionAttribute", version }, { "AssemblyTitleAttribute", "Calculator" }, { "NoSuchAttribute", "x" } });
         tagGCHANDLE* ws = Host.Thunk<del_NewWorkspace>("NewWorkspace")(null, null, &info, 64);
         tagGCHANDLE* ns = Host.Thunk<del_NewNamespace>("NewNamespace")(null, null, ws, null, null, 1, S("Calc"), S(""), S("IDisposable"), S("calc.apl"), Host.Thunk<del_LoadAssemblies>("LoadAssemblies")(null, null, null, null, S("System")), 0);
@@ -67,7 +67,7 @@ public unsafe class EmitTests {
         File.WriteAllBytes(key, new System.Security.Cryptography.RSACryptoServiceProvider(1024).ExportCspBlob(true));
         Assert.Equal(8, Export("CalcSigned", "1.0.0.0", 64, key).GetName().GetPublicKeyToken().Length);
 
-        tagDYALOGWORKSPACEINFO info = new tagDYALOGWORKSPACEINFO { Name = S("Unsaved"), File = S("Unsaved.dll"), KeyFile = Module1.KeyFileBlock("") };
+        tagDYALOGWORKSPACEINFO info = new tagDYALOGWORKSPACEINFO { Name = S("Unsaved"), File = S("Unsaved.dll") };
         tagGCHANDLE* ws = Host.Thunk<del_NewWorkspace>("NewWorkspace")(null, null, &info, 64);
         Host.Thunk<del_ClearAppDomain>("ClearAppDomain")(null, null);
         Assert.Null(Module1.GetSavedObject(ws));

@@ -55,7 +55,7 @@ static unsafe partial class Module1 {
         ws.AddIsolationAttribute(info->Isolation);
         if (null != info->CommandLine) ws.AddCommandLineAttribute(new string(info->CommandLine));
         if (0 != (ws._flags & 1)) ws.AddPartiallyTrustedAttribute();
-        if (0 != (ws._flags & 64)) ws.AddAssemblyKeyFileAttribute(new string((char*)((byte*)info->KeyFile + 4680)));
+        if (0 != (ws._flags & 64)) ws.AddAssemblyKeyFileAttribute(new string(info->KeyFile));
         if (0 != (ws._flags & 128)) ws.AddDelaySignAttribute();
         return SaveObject(ws);
     }

@@ -175,7 +175,7 @@ class TelsalinWorkspace
 
   unsafe public void AttachStrongNameKeyInfo(tagDYALOGWORKSPACEINFO* info)
   {
-    string keyPath = new string ((char*)((byte*)info->KeyFile + 4680));
+    string keyPath = info->KeyFile == null ? null : new string (info->KeyFile);
 
     if (0 == (_flags & 64) || keyPath == null)
       return;

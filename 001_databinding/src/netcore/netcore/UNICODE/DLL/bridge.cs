@@ -141,7 +141,7 @@ internal struct stat {
 [StructLayout(LayoutKind.Sequential, Size = 56)]
 internal unsafe struct tagDYALOGWORKSPACEINFO {
 	public Pocket* VerInfoVal;
-	public void* KeyFile;
+	public char* KeyFile;
 	public char* Name;
 	public char* File;
 	public char* CommandLine;
