@@ -80,5 +80,7 @@ public unsafe class DataBindTests {
         inner.Add(new object[] { "y", 8 });
         SendChanged(n, 2, "inner");
         Assert.Equal(2, n.Count);
+        n.RemoveAt(1);
+        Assert.Equal(1, inner.Count);
     }
 }

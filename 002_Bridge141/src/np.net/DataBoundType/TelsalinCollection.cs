@@ -168,7 +168,7 @@ public partial class TelsalinCollection<T>: DataBoundHandler, IHandlerNotify, IT
 	[return: MarshalAs(UnmanagedType.U1)]
 	bool RemoveBy(int index)
 	{
-		return RemoveBy(RowsByIndex()[index],index);
+		return RemoveBy(((IList<T>)this)[index],index);
 	}
 	[return: MarshalAs(UnmanagedType.U1)]
 	bool RemoveBy(T value)
@@ -280,7 +280,7 @@ public partial class TelsalinCollection<T>: DataBoundHandler, IHandlerNotify, IT
 	}
 	public virtual void GenericRemoveAt(int index)
 	{
-		RemoveBy(RowsByIndex()[index],index);
+		RemoveBy(((IList<T>)this)[index],index);
 	}
 	void IList<T>.RemoveAt(int index)
 	{
@@ -300,7 +300,7 @@ public partial class TelsalinCollection<T>: DataBoundHandler, IHandlerNotify, IT
 	}
 	public virtual void RemoveAt(int index) //NB. This is 0 based
 	{
-		RemoveBy(RowsByIndex()[index],index);
+		RemoveBy(((IList<T>)this)[index],index);
 	}
 	public override int Add(object value)
 	{
