@@ -94,7 +94,7 @@ public partial class DataBoundHandler : IHandlerNotify {
 
   /// <easdll>insert a value into a vector.</easdll>
   unsafe internal int HandlerAdd(string name, int i, object value, bool raise) {
-    if (typeof(DataBoundHandler).IsAssignableFrom(value.GetType())) {
+    if (typeof(DataBoundHandler).IsInstanceOfType(value)) {
       Telsalin.Data.DataBoundHandler h = ((DataBoundHandler) (value));
       value = new DataBoundNamespaceReference(h._id, h._token);
     }
