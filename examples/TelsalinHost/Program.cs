@@ -14,40 +14,42 @@ unsafe static class Program {
         return Marshal.GetDelegateForFunctionPointer<T>(Marshal.ReadIntPtr(table, (int)Marshal.OffsetOf(layout, name)));
     }
 
-    static LOCALP* Value(object v) {
-        LOCALP* lp = (LOCALP*)Marshal.AllocHGlobal(sizeof(LOCALP));
-        lp->p = Module1.ObjectToPock(null, v);
+    static LOCALP Value(object v) {
+        LOCALP lp;
+        lp.p = Module1.ObjectToPock(null, v);
         return lp;
     }
 
     static object Call(tagGCHANDLE* o, string name, params object[] args) {
         ExecuteMethodArgs a;
-        LOCALP result;
+        LOCALP result, values = Value(args);
         fixed (char* n = name) {
-            Module1.FillExecuteMethodArgs(&a, o, null, n, Value(args), &result, null);
+            Module1.FillExecuteMethodArgs(&a, o, null, n, &values, &result, null);
             Entry<del_ExecuteMethod>("ExecuteMethod")(null, null, &a);
         }
         return Module1.PockToObject(null, result.p);
     }
 
     static tagGCHANDLE* New(tagGCHANDLE* ac, string name, params object[] args) {
-        fixed (char* n = name) return Entry<del_Load>("Load")(null, null, ac, n, null, Value(args));
+        LOCALP values = Value(args);
+        fixed (char* n = name) return Entry<del_Load>("Load")(null, null, ac, n, null, &values);
     }
 
     static tagGCHANDLE* Property(tagGCHANDLE* ac, string type, string name) {
         tagGCHANDLE* t;
         tagNET_FROM_APL f;
+        LOCALP none = Value(new object[0]);
         fixed (char* tn = type) Entry<del_IsType>("IsType")(null, null, ac, tn, &t);
         fixed (char* n = name) {
-            Module1.FillNetFromApl(&f, t, n, Value(new object[0]));
+            Module1.FillNetFromApl(&f, t, n, &none);
             Entry<del_FindPropMatch>("FindPropMatch")(null, null, &f);
         }
         return Module1.NetFromAplMatch(&f);
     }
 
     static void Set(tagGCHANDLE* o, tagGCHANDLE* property, object v) {
-        LOCALP* lp = Value(v);
-        Entry<del_SetProperty>("SetProperty")(null, null, o, property, lp, 0);
+        LOCALP lp = Value(v);
+        Entry<del_SetProperty>("SetProperty")(null, null, o, property, &lp, 0);
     }
 
     static void Main() {
@@ -71,9 +73,9 @@ unsafe static class Program {
         Call(sb, "Append", ", world");
         Console.WriteLine("StringBuilder: " + Call(sb, "ToString"));
 
-        LOCALP* length = Value(new object[0]);
-        Entry<del_GetProperty>("GetProperty")(null, null, sb, Property(ac, "StringBuilder", "Length"), length);
-        Console.WriteLine("Length: " + Module1.PockToObject(null, length->p));
+        LOCALP length = Value(new object[0]);
+        Entry<del_GetProperty>("GetProperty")(null, null, sb, Property(ac, "StringBuilder", "Length"), &length);
+        Console.WriteLine("Length: " + Module1.PockToObject(null, length.p));
 
         tagGCHANDLE* button = New(ac, "Button");
         fixed (char* e = "Click") fixed (char* fn = "OnClick")
@@ -87,10 +89,10 @@ unsafe static class Program {
         tagGCHANDLE* list = New(ac, "ListBox");
         Set(list, Property(ac, "ListBox", "BindingContext"), Module1.GetSavedObject(New(ac, "BindingContext")));
         Set(list, Property(ac, "ListBox", "DataSource"), Module1.GetSavedObject((tagGCHANDLE*)Module1.DataHandlerInfoHandle(&info)));
-        LOCALP* items = Value(new object[0]);
-        Entry<del_GetProperty>("GetProperty")(null, null, list, Property(ac, "ListBox", "Items"), items);
-        tagGCHANDLE* walk = Entry<del_EnumeratorCreate>("EnumeratorCreate")(null, null, Module1.SaveObject(Module1.PockToObject(null, items->p)));
-        Entry<del_EnumeratorGetAll>("EnumeratorGetAll")(null, null, walk, items);
-        Console.WriteLine("ListBox bound to an APL vector shows: " + string.Join(" ", (object[])Module1.PockToObject(null, items->p)));
+        LOCALP items = Value(new object[0]);
+        Entry<del_GetProperty>("GetProperty")(null, null, list, Property(ac, "ListBox", "Items"), &items);
+        tagGCHANDLE* walk = Entry<del_EnumeratorCreate>("EnumeratorCreate")(null, null, Module1.SaveObject(Module1.PockToObject(null, items.p)));
+        Entry<del_EnumeratorGetAll>("EnumeratorGetAll")(null, null, walk, &items);
+        Console.WriteLine("ListBox bound to an APL vector shows: " + string.Join(" ", (object[])Module1.PockToObject(null, items.p)));
     }
 }
