@@ -81,6 +81,6 @@ public unsafe class DataBindTests {
         SendChanged(n, 2, "inner");
         Assert.Equal(2, n.Count);
         n.RemoveAt(1);
-        Assert.Equal(1, inner.Count);
+        Assert.Single(inner);
     }
 }
