@@ -1,7 +1,7 @@
 // Stand-in for the interpreter's side of data binding: the APL data that handlers are bound to,
 // held by id and token (BindAplData: a vector as a List<object>, a namespace as a
 // Dictionary<string, object>, a table as a List<object[]> of rows, a nested table in a cell as
-// another), and SyncDoDataBind, which reads and writes it (operations as Handler.cs numbers them).
+// another), and SyncDoDataBind, which reads and writes it (operations as DataBoundHandler.cs numbers them).
 using System;
 using System.Collections;
 using System.Collections.Generic;

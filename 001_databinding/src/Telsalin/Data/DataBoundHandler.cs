@@ -32,7 +32,7 @@ public partial class DataBoundHandler : IHandlerNotify {
 
   internal string _name;
 
-  /// <easdll>keeps the new object in sync with the old object.</easdll>
+  /// <summary>keeps the new object in sync with the old object.</summary>
   /// <param name="src">the original handler</param>
   unsafe protected void FixShallowCopy(DataBoundHandler src)
   {
@@ -92,7 +92,7 @@ public partial class DataBoundHandler : IHandlerNotify {
     return _rows;
   }
 
-  /// <easdll>insert a value into a vector.</easdll>
+  /// <summary>insert a value into a vector.</summary>
   unsafe internal int HandlerAdd(string name, int i, object value, bool raise) {
     if (typeof(DataBoundHandler).IsInstanceOfType(value)) {
       Telsalin.Data.DataBoundHandler h = ((DataBoundHandler) (value));
@@ -121,7 +121,7 @@ public partial class DataBoundHandler : IHandlerNotify {
     return r;
   }
 
-  /// <easdll>removes an item from a vector</easdll>
+  /// <summary>removes an item from a vector</summary>
   unsafe internal int HandlerRemove(string name, int i, object value, bool raise) {
     int r =
         Module1.SyncDoDataBind(
@@ -168,7 +168,7 @@ public partial class DataBoundHandler : IHandlerNotify {
       , ref _id, ref _token, null, -1, 0, null, ref value));
   }
 
-  /// <easdll>adds a row to a table</easdll>
+  /// <summary>adds a row to a table</summary>
   /// <param name="row_index">location of the row or -1 for atend.</param>
   unsafe internal int HandlerAddRow(int row_index, int * pick, int npick, object 
       value) {
@@ -180,7 +180,7 @@ public partial class DataBoundHandler : IHandlerNotify {
     return v;
   }
 
-  /// <easdll>removes a row from a table</easdll>
+  /// <summary>removes a row from a table</summary>
   /// <param name="row_index">location of the row or -1 for atend.</param>
   unsafe internal int HandlerRemoveRow(int row_index, int * pick, int npick) {
     object value = null;
@@ -193,7 +193,7 @@ public partial class DataBoundHandler : IHandlerNotify {
     return v;
   }
 
-  /// <easdll>returns a cell from a table</easdll>
+  /// <summary>returns a cell from a table</summary>
   unsafe internal object HandlerGetCell(int * pick, int npick, Type type) {
     object value = null;
     Module1.SyncDoDataBind(_sdyalog, 8, ref _id, ref _token, -
@@ -201,7 +201,7 @@ public partial class DataBoundHandler : IHandlerNotify {
     return value;
   }
 
-  /// <easdll>sets a cell-value in a table</easdll>
+  /// <summary>sets a cell-value in a table</summary>
   /// <param name="pick">is a picking vector</param>
   /// <param name="value">the value to set </param>
   unsafe internal int HandlerSetCell(int * pick, int npick, object value) {
@@ -209,10 +209,10 @@ public partial class DataBoundHandler : IHandlerNotify {
         _token, -1, pick, npick, null, ref value);
   }
 
-  /// <easdll>indicats whater or not the handler must be notified about a change.
+  /// <summary>indicats whater or not the handler must be notified about a change.
   ///   the computation is based on both this and all parents. If no candidate
   ///   exists the call is recursed to parent.
-  /// </easdll>
+  /// </summary>
   internal bool NeedCallback() {
     for (Telsalin.Data.DataBoundHandler h = this; h != null; h = h._parent) {
       if (h.onElementChanged != null) {
@@ -222,7 +222,7 @@ public partial class DataBoundHandler : IHandlerNotify {
     return false;
   }
 
-  /// <easdll>Override to define special scenario for the chaning notify</easdll>
+  /// <summary>Override to define special scenario for the chaning notify</summary>
   public virtual void InnerChanged(int index, string name) {
     if (NeedCallback()) {
       InnerChanged(index, name, new ArrayList());

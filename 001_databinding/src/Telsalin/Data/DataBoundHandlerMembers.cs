@@ -33,8 +33,8 @@ public partial class DataBoundHandler {
     return HandlerAdd(_name, -1, value, true);
   }
 
-  /// <easdll>raises ElementChanged here and up the parents, the path from
-  ///   the base of the APL structure growing with each handler's tag.</easdll>
+  /// <summary>raises ElementChanged here and up the parents, the path from
+  ///   the base of the APL structure growing with each handler's tag.</summary>
   public virtual void InnerChanged(int index, string name, ArrayList path) {
     path.Insert(0, Tag());
     if (onElementChanged != null) {

@@ -70,9 +70,9 @@ ITelsalinCollection {
       return new DataBoundNamespaceReference(_id, _token);
     }
 
-    /// <easdll>
+    /// <summary>
     /// Returns an object reference structure for the namespace
-    /// </easdll>
+    /// </summary>
     public DataBoundNamespaceReference @ref {
       get {
         return new DataBoundNamespaceReference(_id, _token);

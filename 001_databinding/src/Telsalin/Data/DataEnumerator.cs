@@ -30,7 +30,7 @@ namespace Telsalin.Data
       }
     }
 
-    /// <easdll>Advances the iterator to the next available element.</easdll>
+    /// <summary>Advances the iterator to the next available element.</summary>
     public virtual bool MoveNext() {
       int _index = index + 1;
       int _count = count;
