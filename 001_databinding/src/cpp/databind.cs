@@ -4,7 +4,7 @@ using System.Reflection.Emit;
 using Telsalin.Data;
 
 //
-//  Data binding of APL arrays (job 13). The DATA_HANDLER_INFO and
+//  Data binding of APL arrays. The DATA_HANDLER_INFO and
 //  DATA_HANDLER_UPDATE blocks are read by the offsets of the stand-in's table.
 //
 static unsafe partial class Module1 {

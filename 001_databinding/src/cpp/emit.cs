@@ -6,7 +6,7 @@ using System.Reflection.Emit;
 using Telsalin.Data.Databinding;
 
 //
-//  Compile an APL workspace into a .NET assembly (job 10). A workspace is a
+//  Compile an APL workspace into a .NET assembly. A workspace is a
 //  TelsalinWorkspace; each APL class in it a NamespaceEmitter, whose methods
 //  run the APL functions through the interpreter.
 //

@@ -5,7 +5,7 @@ using System.Linq.Expressions;
 using System.Reflection;
 
 //
-//  Events: APL functions as handlers of .NET events (job 9). A handler is a
+//  Events: APL functions as handlers of .NET events. A handler is a
 //  delegate of the event's own type that runs the APL function with the
 //  event's arguments and hands its result back.
 //

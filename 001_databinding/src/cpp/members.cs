@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Reflection;
 
 //
-//  Inspect types and members (job 6). Kind bits: 1 method, 2 property,
+//  Inspect types and members. Kind bits: 1 method, 2 property,
 //  4 field, 8 event, 16 nested class.
 //
 static unsafe partial class Module1 {

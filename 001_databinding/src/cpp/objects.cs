@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using System.Reflection;
 
 //
-//  Create objects, call them, get and set properties and fields (jobs 4
-//  and 5). The blocks are read by the offsets of the stand-in's table.
+//  Create objects, call them, get and set properties and fields. The
+//  blocks are read by the offsets of the stand-in's table.
 //
 static unsafe partial class Module1 {
     static object[] ArgsOf(sTelsalinInterfaces* sdyalog, LOCALP* lp) {

@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
 //
-//  Interpreter threads and .NET controls on APL forms (jobs 11 and 12).
+//  Interpreter threads and .NET controls on APL forms.
 //
 static unsafe partial class Module1 {
     static Dictionary<IntPtr, ThreadSync> threads = new Dictionary<IntPtr, ThreadSync>();

@@ -6,7 +6,7 @@ using System.Runtime.InteropServices;
 using UsingList = System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<string, AssemblyMetaDataCache>>;
 
 //
-//  Assemblies, types and namespaces (job 3). A using-list (the ac handle) is
+//  Assemblies, types and namespaces. A using-list (the ac handle) is
 //  a list of pairs: a namespace and the AssemblyMetaDataCache of the
 //  assembly it is looked for in.
 //

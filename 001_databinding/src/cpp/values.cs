@@ -10,7 +10,7 @@ using System.Text;
 using Telsalin;
 
 //
-//  Values and exceptions (jobs 7 and 8).
+//  Values and exceptions.
 //
 static unsafe partial class Module1 {
     //
