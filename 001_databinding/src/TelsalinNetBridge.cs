@@ -140,7 +140,7 @@ public partial class AppDomainThunksImplementation {
     unsafe private static int IsType(void* pThis, sTelsalinInterfaces* sdyalog, tagGCHANDLE* ac, char* cp, tagGCHANDLE** handle) {
         Type t = Module1._IsType(ac, cp);
         if (null != handle)
-            if (null == t) *handle = (tagGCHANDLE*)0; else *handle = Module1.SaveObject(t);
+            if (null == t) *handle = null; else *handle = Module1.SaveObject(t);
         return (null == t) ? 0 : 1;
     }
 
@@ -166,7 +166,7 @@ public partial class AppDomainThunksImplementation {
     }
 
     unsafe static tagGCHANDLE* LoadAssemblies(void* pThis, sTelsalinInterfaces* sdyalog, tagGCHANDLE* domain, tagGCHANDLE* ac, char* names) {
-        tagGCHANDLE* rslt = (tagGCHANDLE *)0;
+        tagGCHANDLE* rslt = null;
         try {
             rslt = Module1._LoadAssemblies(sdyalog, domain, ac, names);
         } catch (Exception e) {
@@ -225,7 +225,6 @@ public partial class AppDomainThunksImplementation {
     }
 
     unsafe private static int Break(void* pThis, sTelsalinInterfaces* sdyalog, char* str) {
-        new string(str);
         System.Diagnostics.Debugger.Break();
         return 1;
     }
@@ -363,7 +362,7 @@ public partial class AppDomainThunksImplementation {
         //  After we unload the domain we should not call the lookup
         //  table ever again.
         //
-        *(long *)(void*)(IntPtr)Thunks = 0; 
+        *(long *)Thunks = 0;
     }
 
     private static void SetThunks(long dummy) {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using objref = System.IntPtr;
 
 class EventDictionary
 {

@@ -4,7 +4,6 @@ using System.IO;
 using System.Reflection;
 using System.Reflection.Emit;
 using System.Security;
-using objref = System.IntPtr;
 using TelsalinNet;
 
 class TelsalinWorkspace
@@ -239,7 +238,7 @@ class TelsalinWorkspace
     if(file == null || *file == 0 )
       return;
 
-    if  (0 != (nint)_src_file )
+    if  (null != _src_file )
       return;
 
     _src_file = file;

@@ -1,7 +1,6 @@
 using System;
 using System.Text;
 using System.Threading;
-using objref = System.IntPtr;
 
 public class ThreadSync
 {
@@ -13,9 +12,9 @@ public class ThreadSync
   {
     this._map->AppThunks=AppDomainThunksImplementation.Thunks;   // Pass the thunks to the APL interpretter
 
-    uint tid=(uint) Module1.GetCurrentThreadId();
+    uint tid=Module1.GetCurrentThreadId();
 
-    this._map->AppTid=(uint)tid;
+    this._map->AppTid=tid;
 
     try
       {
@@ -40,7 +39,7 @@ public class ThreadSync
 
     StringBuilder name=new StringBuilder();
 
-    name.AppendFormat("TelsalinSyncThread:Name={0}:Id={1:G}:Tid={2:G}",AppDomain.CurrentDomain.FriendlyName,AppDomain.CurrentDomain.Id,(UInt32)(map->AppTid));
+    name.AppendFormat("TelsalinSyncThread:Name={0}:Id={1:G}:Tid={2:G}",AppDomain.CurrentDomain.FriendlyName,AppDomain.CurrentDomain.Id,map->AppTid);
 
     this._thread=new Thread(this.StartSync);
 
@@ -109,7 +108,7 @@ public class ThreadSync
 
       Module1.Sleep(20);
 
-      if ((i % 100 == 0) && (0 == Module1.PostThreadMessageW((uint)(this._map->AppTid),0U,0U,0))) { // Check if thread is there
+      if ((i % 100 == 0) && (0 == Module1.PostThreadMessageW(this._map->AppTid,0U,0U,0))) { // Check if thread is there
 	  break;
       }
 

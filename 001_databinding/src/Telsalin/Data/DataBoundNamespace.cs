@@ -130,9 +130,7 @@ ITelsalinCollection {
 
     protected Object GetItem(int col, string name, Type type) {
       if (_prop_dirty[col]) {
-        object value;
-        value = HandlerGetItem(name, -1);
-        _prop_value[col] = value;
+        _prop_value[col] = HandlerGetItem(name, -1);
         _prop_dirty[col] = false;
       }
       return _prop_value[col];

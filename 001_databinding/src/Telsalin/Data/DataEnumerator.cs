@@ -1,4 +1,5 @@
 using Telsalin.Data;
+using System;
 using System.Collections;
 
 namespace Telsalin.Data
@@ -22,9 +23,7 @@ namespace Telsalin.Data
     public virtual object Current {
       get {
         if (current == null) {
-          Telsalin.Data.DataBoundHandler _comm = this.comm;
-          current = _comm.HandlerGetItem(_comm
-          ._name, index);
+          current = comm.HandlerGetItem(comm._name, index);
         }
         return current;
       }
@@ -32,12 +31,9 @@ namespace Telsalin.Data
 
     /// <summary>Advances the iterator to the next available element.</summary>
     public virtual bool MoveNext() {
-      int _index = index + 1;
-      int _count = count;
-      int min = (_count >= _index ? _index : _count);
-      index = min;
+      index = Math.Min(count, index + 1);
       current = null;
-      return min < _count;
+      return index < count;
     }
 
     public virtual void Reset() {

@@ -13,7 +13,6 @@ public class TelsalinDataAssemblyLoader {
     internal static Assembly Load() {
       AssemblyName myAssName = null;
       AssemblyName thisAssName = null;
-      myAssName = null;
       if (tried == 0) {
         tried = 1;
         try {

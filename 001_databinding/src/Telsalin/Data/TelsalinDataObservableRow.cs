@@ -128,7 +128,7 @@ int row)
 
     public virtual object[] GetDetachedValues() {
       return _detached_values == null ? 
-      ItemArray(true) : (object[]) _detached_values;
+      ItemArray(true) : _detached_values;
     }
 
     public void OnPropertyChanged(string name) {
